@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 
 namespace SYNETOR.Tests
 {
@@ -28,6 +30,26 @@ namespace SYNETOR.Tests
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
             File.WriteAllText(file, text);
             return file;
+        }
+
+        /// <summary>
+        /// A stand-in executable: a script that leaves the file "started" in this folder.
+        /// </summary>
+        public string Exe(string relative)
+        {
+            var file = Write(relative, "#!/bin/sh\necho \"$@\"\ntouch '" + System.IO.Path.Combine(Path, "started") + "'\n");
+            Process.Start("chmod", "+x \"" + file + "\"").WaitForExit();
+            return file;
+        }
+
+        public bool Started()
+        {
+            for (var i = 0; i < 100 && !File.Exists(System.IO.Path.Combine(Path, "started")); i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            return File.Exists(System.IO.Path.Combine(Path, "started"));
         }
 
         public void Dispose()

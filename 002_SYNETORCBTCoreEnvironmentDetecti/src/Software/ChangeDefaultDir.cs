@@ -40,24 +40,22 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
             }
             data.AddRange(new byte[2]);
 
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(subKey))
-            {
-                key.SetValue(keyPos.ToString(), data.ToArray(), RegistryValueKind.Binary);
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(subKey);
+            key.SetValue(keyPos.ToString(), data.ToArray(), RegistryValueKind.Binary);
 
-                // Keeps the other slots after keyPos; the list ends with 0xFFFFFFFF.
-                var oldList = key.GetValue(MRUListEx) as byte[] ?? new byte[0];
-                var slots = new List<int> { keyPos };
-                for (int i = 0; i + 4 <= oldList.Length; i += 4)
+            // Keeps the other slots after keyPos; the list ends with 0xFFFFFFFF.
+            var oldList = key.GetValue(MRUListEx) as byte[] ?? new byte[0];
+            var slots = new List<int> { keyPos };
+            for (int i = 0; i + 4 <= oldList.Length; i += 4)
+            {
+                int slot = BitConverter.ToInt32(oldList, i);
+                if (slot != -1 && slot != keyPos)
                 {
-                    int slot = BitConverter.ToInt32(oldList, i);
-                    if (slot != -1 && slot != keyPos)
-                    {
-                        slots.Add(slot);
-                    }
+                    slots.Add(slot);
                 }
-                slots.Add(-1);
-                key.SetValue(MRUListEx, slots.SelectMany(BitConverter.GetBytes).ToArray(), RegistryValueKind.Binary);
             }
+            slots.Add(-1);
+            key.SetValue(MRUListEx, slots.SelectMany(BitConverter.GetBytes).ToArray(), RegistryValueKind.Binary);
         }
     }
 }

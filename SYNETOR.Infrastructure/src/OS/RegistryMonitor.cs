@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Win32;
@@ -35,7 +36,18 @@ namespace SYNETOR.Infrastructure.OS
 
         private void Poll()
         {
-            var values = ReadValues();
+            Dictionary<string, string> values;
+            try
+            {
+                values = ReadValues();
+            }
+            catch (IOException)
+            {
+                // 键已删除，停止监视
+                timer.Dispose();
+                return;
+            }
+
             if (values.Count == lastValues.Count && values.All(v => lastValues.TryGetValue(v.Key, out var last) && last == v.Value))
             {
                 return;

@@ -18,10 +18,8 @@ namespace SYNETOR.Infrastructure.OS
         public static void SetStringValue(string keyPath, string name, string value, bool createKey)
         {
             var subKey = WinRegistryHive.SplitKeyPath(keyPath, out var root);
-            using (var key = createKey ? root.CreateSubKey(subKey) : root.OpenSubKey(subKey, true))
-            {
-                key?.SetValue(name, value, RegistryValueKind.String);
-            }
+            var key = createKey ? root.CreateSubKey(subKey) : root.OpenSubKey(subKey, true);
+            key?.SetValue(name, value, RegistryValueKind.String);
         }
 
         public static RegistryKey OpenSubKey(RegistryKey root, string subKey, bool writable)
@@ -53,10 +51,8 @@ namespace SYNETOR.Infrastructure.OS
         public static void DeleteRegistryKeyValue(string keyPath, string name)
         {
             var subKey = WinRegistryHive.SplitKeyPath(keyPath, out var root);
-            using (var key = root.OpenSubKey(subKey, true))
-            {
-                key?.DeleteValue(name, false);
-            }
+            var key = root.OpenSubKey(subKey, true);
+            key?.DeleteValue(name, false);
         }
     }
 }

@@ -14,10 +14,8 @@ namespace SYNETOR.Infrastructure.OS
         public static string GetStringValue(string keyPath, string name)
         {
             var subKey = SplitKeyPath(keyPath, out var root);
-            using (var key = root.OpenSubKey(subKey, false))
-            {
-                return key?.GetValue(name) as string;
-            }
+            var key = root.OpenSubKey(subKey, false);
+            return key?.GetValue(name) as string;
         }
 
         /// <summary>

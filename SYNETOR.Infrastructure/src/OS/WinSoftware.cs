@@ -17,17 +17,15 @@ namespace SYNETOR.Infrastructure.OS
         /// </summary>
         public static bool TryGetSoftwarePath(RegistryKey root, string subKey, string exeName, ref string filePath, string valueName)
         {
-            using (var key = WinRegistry.OpenSubKey(root, subKey, false))
+            var key = WinRegistry.OpenSubKey(root, subKey, false);
+            var dir = key?.GetValue(valueName) as string;
+            if (string.IsNullOrEmpty(dir))
             {
-                var dir = key?.GetValue(valueName) as string;
-                if (string.IsNullOrEmpty(dir))
-                {
-                    return false;
-                }
-
-                filePath = Path.Combine(dir, exeName);
-                return true;
+                return false;
             }
+
+            filePath = Path.Combine(dir, exeName);
+            return true;
         }
 
         /// <summary>
@@ -35,17 +33,15 @@ namespace SYNETOR.Infrastructure.OS
         /// </summary>
         public static bool TryGetSoftwarePath(string exeName, ref string filePath, bool wow6432Node)
         {
-            using (var key = WinRegistry.OpenSubKey(Registry.LocalMachine, (wow6432Node ? AppPathsWow6432 : AppPaths) + exeName, false))
+            var key = WinRegistry.OpenSubKey(Registry.LocalMachine, (wow6432Node ? AppPathsWow6432 : AppPaths) + exeName, false);
+            var path = key?.GetValue("") as string;
+            if (string.IsNullOrEmpty(path))
             {
-                var path = key?.GetValue("") as string;
-                if (string.IsNullOrEmpty(path))
-                {
-                    return false;
-                }
-
-                filePath = path;
-                return true;
+                return false;
             }
+
+            filePath = path;
+            return true;
         }
     }
 }
