@@ -53,8 +53,9 @@ namespace SYNETOR.Infrastructure.OS
                 return;
             }
 
+            // A handler's own write shows as one more change at the next poll.
+            lastValues = values;
             RegChanged?.Invoke(this, EventArgs.Empty);
-            lastValues = ReadValues();
         }
 
         private Dictionary<string, string> ReadValues()

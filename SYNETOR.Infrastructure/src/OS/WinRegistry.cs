@@ -4,6 +4,7 @@ namespace SYNETOR.Infrastructure.OS
 {
     /// <summary>
     /// 注册表读写；keyPath 以根键名开头，如 HKEY_CURRENT_USER\Software\...
+    /// 键不在此关闭：Mono 下关闭一个句柄会使同一键的其他句柄（如 RegistryMonitor 所持）失效。
     /// </summary>
     public static class WinRegistry
     {
