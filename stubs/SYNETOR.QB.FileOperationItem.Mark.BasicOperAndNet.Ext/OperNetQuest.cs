@@ -77,9 +77,13 @@ namespace SYNETOR.QB.FileOperationItem.Mark.BasicOperAndNet.Ext.XmlParseOfOperNe
         private static bool Holds(XElement rule, string replyPath)
         {
             var path = Path.Combine(replyPath, ((string)rule.Attribute("Path")).Replace('\\', '/'));
-            var exists = "Directory".Equals((string)rule.Attribute("EntryType"), StringComparison.OrdinalIgnoreCase)
-                ? Directory.Exists(path) : File.Exists(path);
+            var exists = IsDirectory(rule) ? Directory.Exists(path) : File.Exists(path);
             return exists == (bool)rule.Attribute("Exists");
+        }
+
+        private static bool IsDirectory(XElement rule)
+        {
+            return "Directory".Equals((string)rule.Attribute("EntryType"), StringComparison.OrdinalIgnoreCase);
         }
 
         public override List<DetermineFileEntry> GetReplyStateDetermineFiles()
@@ -96,8 +100,7 @@ namespace SYNETOR.QB.FileOperationItem.Mark.BasicOperAndNet.Ext.XmlParseOfOperNe
         {
             return root.Descendants(XmlScoringResource.MarkRule).Select(rule => new DetermineFileEntry
             {
-                FileEntryType = "Directory".Equals((string)rule.Attribute("EntryType"), StringComparison.OrdinalIgnoreCase)
-                    ? DetermineFileEntry.EntryType.Directory : DetermineFileEntry.EntryType.File,
+                FileEntryType = IsDirectory(rule) ? DetermineFileEntry.EntryType.Directory : DetermineFileEntry.EntryType.File,
                 FullName = (string)rule.Attribute("Path")
             }).ToList();
         }
