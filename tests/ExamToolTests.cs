@@ -211,12 +211,12 @@ namespace SYNETOR.Tests
                 new CBTTestTool_MSVSVC2010EP().ResetRecentFiles(parameter);
 
                 var fileMru = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\14.0\Word\File MRU");
-                Assert.Equal(new[] { "Item 2" }, fileMru.GetValueNames());
-                Assert.EndsWith("]*" + doc, (string)fileMru.GetValue("Item 2"));
+                Assert.Equal(new[] { "Item 1" }, fileMru.GetValueNames());
+                Assert.EndsWith("]*" + doc, (string)fileMru.GetValue("Item 1"));
                 Assert.EndsWith("]*" + dir.Path, WinRegistryHive.GetStringValue(HKCU + @"\Software\Microsoft\Office\14.0\Word\Place MRU", "Item 1"));
                 Assert.Equal("1", WinRegistryHive.GetStringValue(HKCU + @"\Software\Kingsoft\Office\6.0\wps\RecentFiles", "count"));
-                Assert.Equal(wps, WinRegistryHive.GetStringValue(HKCU + @"\Software\Kingsoft\Office\6.0\wps\RecentFiles\files\2", "path"));
-                Assert.Equal(sln + "||False", WinRegistryHive.GetStringValue(VCExpress + @"\10.0\ProjectMRUList", "File2"));
+                Assert.Equal(wps, WinRegistryHive.GetStringValue(HKCU + @"\Software\Kingsoft\Office\6.0\wps\RecentFiles\files\1", "path"));
+                Assert.Equal(sln + "||False", WinRegistryHive.GetStringValue(VCExpress + @"\10.0\ProjectMRUList", "File1"));
             }
         }
 

@@ -328,15 +328,15 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
 
             if (files.Length > 0)
             {
-                // "count" equals the number of files, but the item keys begin at 2, so with 3
-                // files the keys are files\2 to files\4.
+                // "count" equals the number of files, and with 3 files the keys are files\1 to
+                // files\3.
                 WinRegistry.SetStringValue(string.Format("HKEY_CURRENT_USER\\Software\\Kingsoft\\Office\\6.0\\{0}\\RecentFiles", typeString), "count", string.Format("{0}", files.Length), true);
                 WinRegistry.SetStringValue(string.Format("HKEY_CURRENT_USER\\Software\\Kingsoft\\Office\\6.0\\{0}\\RecentFiles", typeString), "maximum", "100", true);
-                int idx = 1;
+                int idx = 0;
                 Array.ForEach<string>(files, (x) =>
                 {
                     string itemPath = string.Format("HKEY_CURRENT_USER\\Software\\Kingsoft\\Office\\6.0\\{0}\\RecentFiles\\files\\", typeString);
-                    // The pre-increment runs before concatenation, so the first key is 2, not 1.
+                    // The pre-increment runs before concatenation, so the first key is 1.
                     string itemPathIdx = itemPath + ++idx;
                     WinRegistry.SetStringValue(itemPathIdx, "path", x, true);
                     WinRegistry.SetStringValue(itemPathIdx, "readonly", "0", true);

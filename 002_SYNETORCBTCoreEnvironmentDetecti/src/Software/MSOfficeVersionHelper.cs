@@ -384,8 +384,8 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
  
             if (files.Length > 0)
             {
-                // Starts at 1 with a pre-increment, so the file items are "Item 2" onward.
-                int idx = 1;
+                // Starts at 0 with a pre-increment, so the file items are "Item 1" onward.
+                int idx = 0;
                 Array.ForEach<string>(files, x =>
                 {
                     WinRegistry.SetStringValue(filemruPath, string.Format("Item {0}", ++idx), string.Format("[F00000000][T0{0}][O00000000]*{1}", timestamp, x), true);

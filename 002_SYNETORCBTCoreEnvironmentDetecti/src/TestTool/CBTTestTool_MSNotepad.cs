@@ -549,9 +549,9 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
             // Every .sln file under the exam folder, at any depth, is listed in the project MRU.
             // An empty folder leaves the list empty.
             string[] filePaths = Directory.GetFiles(dirPath, "*.sln", SearchOption.AllDirectories);
-            var idx = 1;
-            // idx starts at 1 and is pre-incremented, so three solutions are stored as File2,
-            // File3 and File4. The "||False" suffix follows each path in the value.
+            var idx = 0;
+            // idx is pre-incremented, so three solutions are stored as File1, File2 and File3.
+            // The "||False" suffix follows each path in the value.
             Array.ForEach(filePaths, (x) =>
             {
                 WinRegistry.SetStringValue(@"HKEY_CURRENT_USER\Software\Microsoft\VCExpress\10.0\ProjectMRUList",
