@@ -1,4 +1,3 @@
-using System.IO;
 using Microsoft.Win32;
 using SYNETOR.Infrastructure.OS;
 
@@ -36,18 +35,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
         public static void GetOffice(AdobeAppType appType, AdobeVersion appVersion, out string appPath)
         {
             appPath = string.Empty;
-
-            RegistryKey key = WinRegistry.OpenSubKey(Registry.LocalMachine, string.Format("SOFTWARE\\Adobe\\{0}\\{1}", appType, VersionToString(appVersion)), false);
-            if (key == null)
-            {
-                return;
-            }
-
-            string installPath = key.GetValue("ApplicationPath") as string;
-            if (!string.IsNullOrEmpty(installPath))
-            {
-                appPath = Path.Combine(installPath.Trim(), appType + ".exe");
-            }
+            WinSoftware.TryGetSoftwarePath(Registry.LocalMachine, string.Format("SOFTWARE\\Adobe\\{0}\\{1}", appType, VersionToString(appVersion)), appType + ".exe", ref appPath, "ApplicationPath");
         }
     }
 }
