@@ -149,6 +149,10 @@ namespace SYNETOR.Tests
                 var nested = ScoringXml.Replace(@"<MarkRule Desc=""bak"" FullScore=""1""", @"<MarkRuleGroup LogicOper=""And"" FullScore=""5""><MarkRule FullScore=""1"" /><MarkRule FullScore=""1"" /></MarkRuleGroup><MarkRule Desc=""bak"" FullScore=""1""");
                 var tool = FileOperationMarkToolFactory.CreateMarkTool(dir.Path, FileOperationType.Common, new Dictionary<string, byte[]> { { "q.xml", Encoding.UTF8.GetBytes(nested) } });
                 Assert.Equal(9, tool.GetFullScore());
+
+                var onlyNested = @"<Scoring SubjectType=""MsLevel1""><ScorePointGroup><ScorePointDefine><MarkRuleGroup LogicOper=""Or""><MarkRuleGroup LogicOper=""Or""><MarkRule FullScore=""3"" /></MarkRuleGroup></MarkRuleGroup></ScorePointDefine></ScorePointGroup></Scoring>";
+                tool = FileOperationMarkToolFactory.CreateMarkTool(dir.Path, FileOperationType.Common, new Dictionary<string, byte[]> { { "q.xml", Encoding.UTF8.GetBytes(onlyNested) } });
+                Assert.Equal(3, tool.GetFullScore());
             }
         }
 

@@ -300,7 +300,7 @@ namespace SYNETOR.QB.FileOperationItem.Mark.Ext.MarkInfImpl
             else
             if (xe.Descendants(XmlScoringResource.MarkRule).Count() == 1)
             {
-                fullSocre = Convert.ToDouble(xe.Elements(XmlScoringResource.MarkRule)
+                fullSocre = Convert.ToDouble(xe.Descendants(XmlScoringResource.MarkRule)
                     .FirstOrDefault().Attribute(XmlScoringResource.FullScore).Value);
             }
             else
