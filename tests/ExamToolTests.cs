@@ -62,16 +62,16 @@ namespace SYNETOR.Tests
         }
 
         /// <summary>
-        /// Registers progId with a LocalServer32 that names exe relative to the working folder, as
-        /// the helpers split the value at '/'. Returns the keys to remove.
+        /// Registers progId with a LocalServer32 command that names exe relative to the working
+        /// folder, as the helpers split the value at '/'. Returns the keys to remove.
         /// </summary>
-        private static RegistryKeys RegisterCom(string progId, string exe)
+        private static RegistryKeys RegisterCom(string progId, string exe, string command = "{0}")
         {
             var clsid = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
             var keys = new RegistryKeys(HKCR + "\\" + progId, HKCR + @"\CLSID\" + clsid);
             Environment.CurrentDirectory = Path.GetDirectoryName(exe);
             WinRegistry.SetStringValue(HKCR + "\\" + progId + @"\CLSID", "", clsid);
-            WinRegistry.SetStringValue(HKCR + @"\CLSID\" + clsid + @"\LocalServer32", "", Path.GetFileName(exe));
+            WinRegistry.SetStringValue(HKCR + @"\CLSID\" + clsid + @"\LocalServer32", "", string.Format(command, Path.GetFileName(exe)));
             return keys;
         }
 
@@ -80,8 +80,7 @@ namespace SYNETOR.Tests
             var fault = Assert.Throws<DetEnvFaultException>(() => tool.DetectEnvironment(InstallOnly));
             Assert.Equal("应用程序安装检测未通过", fault.Title);
             var notFound = Record.Exception(() => tool.Start());
-            Assert.True(notFound is CBTTestToolNotFoundException || tool is CBTTestTool_KSWPSWriter2013 || tool is CBTTestTool_KSWPSSpreadsheets2013 || tool is CBTTestTool_KSWPSPresentition2013, notFound?.ToString());
-            Assert.NotNull(notFound);
+            Assert.True(notFound is CBTTestToolNotFoundException, notFound?.ToString());
 
             using (install())
             {
@@ -121,8 +120,8 @@ namespace SYNETOR.Tests
         public void OfficeHelpersReadTheDefaultVersionAndPath()
         {
             using (var dir = new TempDir())
-            using (RegisterCom("Word.Application", dir.Exe("WINWORD.EXE")))
-            using (RegisterCom("KWPS.Application", dir.Exe("wps.exe")))
+            using (RegisterCom("Word.Application", dir.Exe("WINWORD.EXE"), "\"{0}\" /automation"))
+            using (RegisterCom("KWPS.Application", dir.Exe("wps.exe"), "\"{0}\" /automation"))
             {
                 Assert.Equal(MSOfficeVersionHelper.MSOfficeVersion.Unknown, MSOfficeVersionHelper.GetOfficeDefaultVersion(MSOfficeVersionHelper.OfficeAppType.Word));
                 WinRegistry.SetStringValue(HKCR + @"\Word.Application\CurVer", "", "Word.Application.14");
@@ -256,7 +255,7 @@ namespace SYNETOR.Tests
             using (new RegistryKeys(AppPaths + "VCExpress.exe", VCExpress))
             {
                 var tool = new CBTTestTool_MSVSVC2010EP();
-                var env = new TestToolEnvDet { TestTool = tool, EnvDetOptions = EnvDetTests.LoadOptions(dir, "CBTTestTool_MSVSVC2010EP", compileEnabled: true, compileFile: "t.sln") };
+                var env = new TestToolEnvDet { TestTool = tool, EnvDetOptions = EnvDetTests.LoadOptions(dir, "CBTTestTool_MSVSVC2010EP", compileEnabled: true, compileFile: "my exam/t.sln") };
                 Assert.Equal("应用程序安装检测未通过", Assert.Throws<DetEnvFaultException>(() => env.DetectEnvironment()).Title);
 
                 WinRegistry.SetStringValue(AppPaths + "VCExpress.exe", "", dir.Exe("IDE/VCExpress.exe"));
@@ -265,10 +264,10 @@ namespace SYNETOR.Tests
                 Assert.True(File.Exists(Path.Combine(dir.Path, "VC", "bin", "cvtres_temp.exe")));
                 Assert.False(File.Exists(Path.Combine(dir.Path, "VC", "bin", "cvtres.exe")));
 
-                var missing = Path.Combine(dir.Path, "t.sln");
+                var missing = Path.Combine(dir.Path, "my exam/t.sln");
                 Assert.Equal("未找到文件：" + missing, Assert.Throws<DetEnvFaultException>(() => env.DetectEnvironment()).Detail);
                 new TestToolEnvDet { TestTool = tool, EnvDetOptions = EnvDetTests.LoadOptions(dir, "CBTTestTool_MSVSVC2010EP", compileFile: "t.sln") }.DetectEnvironment();
-                dir.Write("t.sln", "");
+                dir.Write("my exam/t.sln", "");
                 env.DetectEnvironment();
                 Assert.True(dir.Started());
             }

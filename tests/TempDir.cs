@@ -33,11 +33,12 @@ namespace SYNETOR.Tests
         }
 
         /// <summary>
-        /// A stand-in executable: a script that leaves the file "started" in this folder.
+        /// A stand-in executable: a script that fails when its first argument names nothing on disk,
+        /// and else leaves the file "started" in this folder.
         /// </summary>
         public string Exe(string relative)
         {
-            var file = Write(relative, "#!/bin/sh\necho \"$@\"\ntouch '" + System.IO.Path.Combine(Path, "started") + "'\n");
+            var file = Write(relative, "#!/bin/sh\necho \"$@\"\n[ $# -eq 0 ] || [ -e \"$1\" ] || exit 1\ntouch '" + System.IO.Path.Combine(Path, "started") + "'\n");
             Process.Start("chmod", "+x \"" + file + "\"").WaitForExit();
             return file;
         }

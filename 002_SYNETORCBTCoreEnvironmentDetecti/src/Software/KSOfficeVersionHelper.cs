@@ -235,8 +235,9 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
                     {
                         path = path.Trim();
                         // Switches such as "/automation" follow the path; splitting on '/' keeps
-                        // only the part before them. Any quotes are left in place here.
+                        // only the part before them. Quotes are trimmed, as in GetOffice.
                         string[] pathes = path.Split('/');
+                        pathes[0] = pathes[0].Trim().Trim(new char[] { '\"' });
 
                         FileInfo p = new FileInfo(pathes[0]);
                         // A constructor never returns null, so the else branch cannot run;

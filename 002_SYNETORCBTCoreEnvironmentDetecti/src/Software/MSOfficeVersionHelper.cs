@@ -263,9 +263,9 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
                     if (!string.IsNullOrEmpty(path))
                     {
                         path = path.Trim();
-                        // Only the text before the first '/' is kept; surrounding quotes stay in
-                        // the path here.
+                        // Only the text before the first '/' is kept, without surrounding quotes.
                         string[] pathes = path.Split('/');
+                        pathes[0] = pathes[0].Trim().Trim(new char[] { '\"' });
 
                         FileInfo p = new FileInfo(pathes[0]);
                         // Always true, so FullName is always used; malformed path text will throw
@@ -348,8 +348,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
             switch (appType)
             {
                 case OfficeAppType.Word:
-                    // Matched by substring, so ".doc" also accepts ".do" or ".d"; a file with no
-                    // extension gives "", which every filter contains.
+                    // Matched by whole extension, so ".doc" and ".docx" but not ".do" or none.
                     return "(*.doc|*.docx)";
                 case OfficeAppType.Excel:
                     return "(*.xls|*.xlsx)";
@@ -372,7 +371,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
              WinRegistry.DeleteRegistryKey(filemruPath, true);
              WinRegistry.DeleteRegistryKey(placemrmPath, true);
  
-           string[] files = Directory.GetFiles(docPath, "*.*", SearchOption.AllDirectories).Where<string>(x => FileExtensionFilter(type).Contains(Path.GetExtension(x).ToLower())).ToArray<string>();
+           string[] files = Directory.GetFiles(docPath, "*.*", SearchOption.AllDirectories).Where<string>(x => FileExtensionFilter(type).Trim('(', ')').Split('|').Contains("*" + Path.GetExtension(x).ToLower())).ToArray<string>();
  
            // The FILETIME is written in hex without padding; "X2" sets only a minimum of two
            // digits.

@@ -68,6 +68,8 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
         public override void UpdateDocPath(CBTTestToolParameter parameter)
         {
             string dirPath = parameter.GetSingleDocPath();
+            // The monitor from an earlier call stops, so only the latest folder is written back.
+            registryMonitor?.Stop();
             // Opens the 12.0 VisitedDirs key writable and watches it for changes.
             registryMonitor = new RegistryMonitor(WinRegistry.OpenSubKey(Microsoft.Win32.Registry.CurrentUser, @"Software\Adobe\Photoshop\12.0\VisitedDirs", true));
             // On every change to the key the startup folder is written back, so changes Photoshop
@@ -76,7 +78,6 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
             {
                 WinRegistry.SetStringValue(@"HKEY_CURRENT_USER\Software\Adobe\Photoshop\12.0\VisitedDirs", "STARTUPIMAGEDIRECTORY", dirPath);
             };
-            // Each call builds and starts a new monitor without stopping the one held before.
             registryMonitor.Start();
         }
     }

@@ -36,8 +36,11 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
         {
             string filePath_start = string.Empty;
             KSOfficeVersionHelper.GetOffice(KSOfficeVersionHelper.OfficeAppType.PowerPoint, KSOfficeVersionHelper.KSOfficeVersion.WPS2013, out filePath_start);
-            // There is no existence check here, unlike VerifyInstall. A missing or empty path
-            // makes Process.Start throw.
+            if (string.IsNullOrEmpty(filePath_start) || !File.Exists(filePath_start))
+            {
+                throw new CBTTestToolNotFoundException(filePath_start);
+            }
+
             System.Diagnostics.Process.Start(filePath_start);
         }
 

@@ -39,7 +39,11 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
         {
             string filePath_start = string.Empty;
             KSOfficeVersionHelper.GetOffice(KSOfficeVersionHelper.OfficeAppType.Excel, KSOfficeVersionHelper.KSOfficeVersion.WPS2013, out filePath_start);
-            // Starts the path as it came back, with no check that the file exists.
+            if (string.IsNullOrEmpty(filePath_start) || !File.Exists(filePath_start))
+            {
+                throw new CBTTestToolNotFoundException(filePath_start);
+            }
+
             System.Diagnostics.Process.Start(filePath_start);
         }
 

@@ -39,8 +39,11 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
         {
             string filePath_start = string.Empty;
             KSOfficeVersionHelper.GetOffice(KSOfficeVersionHelper.OfficeAppType.Word, KSOfficeVersionHelper.KSOfficeVersion.WPS2013, out filePath_start);
-            // Starts the path without an existence check, so a blank path makes Process.Start
-            // throw.
+            if (string.IsNullOrEmpty(filePath_start) || !File.Exists(filePath_start))
+            {
+                throw new CBTTestToolNotFoundException(filePath_start);
+            }
+
             System.Diagnostics.Process.Start(filePath_start);
         }
 

@@ -527,9 +527,8 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
             // Clears the projects location before the command-line build. UpdateDocPath sets this
             // value, so a later UpdateDocPath call is needed to restore it.
             WinRegistry.SetStringValue(@"HKEY_CURRENT_USER\Software\Microsoft\VCExpress\10.0", "VisualStudioProjectsLocation", "");
-            // The solution or project path is passed without quotes, so a path containing spaces
-            // is split into several arguments.
-            var args = $"{filePath} /build";
+            // The solution or project path is quoted, so a path containing spaces stays one argument.
+            var args = $"\"{filePath}\" /build";
             // Blocks until VCExpress exits. The result and detail come straight from the process
             // helper.
             var returns = ProcessHelper.ExecuteEx(execFilePath,

@@ -34,6 +34,14 @@ namespace SYNETOR.Infrastructure.OS
             timer = new Timer(_ => Poll(), null, PollMilliseconds, PollMilliseconds);
         }
 
+        /// <summary>
+        /// 停止监视；键不关闭，因 Mono 下关闭会使同一键的其他句柄失效
+        /// </summary>
+        public void Stop()
+        {
+            timer?.Dispose();
+        }
+
         private void Poll()
         {
             Dictionary<string, string> values;
