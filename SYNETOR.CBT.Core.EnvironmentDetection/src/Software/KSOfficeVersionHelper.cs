@@ -38,7 +38,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
         }
 
         /// <summary>
-        /// Offic応用システムのProgIDを得る
+        /// OfficeアプリケーションのProgIDを得る
         /// </summary>
         /// <param name="appType"></param>
         /// <returns></returns>
@@ -65,7 +65,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
 
         
         /// <summary>
-        /// etの应用システムのバージョンをObjectTypeへ変換
+        /// WPSアプリケーションのバージョンをObjectTypeへ変換
         /// </summary>
         /// <param name="strVersion"></param>
         /// <returns></returns>

@@ -53,7 +53,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
         }
 
         /// <summary>
-        /// OfficうにsystemのProgIDを得る
+        /// OfficeアプリケーションのProgIDを得る
         /// </summary>
         /// <param name="appType"></param>
         /// <returns></returns>
@@ -170,7 +170,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
             string strType = string.Empty;
             if (appType == OfficeAppType.Word)
             {
-                // Unused by the methods shown; Word is given its executable name while the other
+                // Unused in this class; Word is given its executable name while the other
                 // types keep their enum name.
                 strType = "WINWORD";
             }
@@ -366,10 +366,10 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
             // The version number plus ".0" forms the Office hive, for example "14.0". The subkey
             // is the enum name, e.g. "Word" or "PowerPoint".
             string filemruPath = string.Format("HKEY_CURRENT_USER\\Software\\Microsoft\\Office\\{0}.0\\{1}\\File MRU", VersionToString(appVersion), type.ToString());
-            string placemrmPath = string.Format("HKEY_CURRENT_USER\\Software\\Microsoft\\Office\\{0}.0\\{1}\\Place MRU", VersionToString(appVersion), type.ToString());
+            string placemruPath = string.Format("HKEY_CURRENT_USER\\Software\\Microsoft\\Office\\{0}.0\\{1}\\Place MRU", VersionToString(appVersion), type.ToString());
  
              WinRegistry.DeleteRegistryKey(filemruPath, true);
-             WinRegistry.DeleteRegistryKey(placemrmPath, true);
+             WinRegistry.DeleteRegistryKey(placemruPath, true);
  
            string[] files = Directory.GetFiles(docPath, "*.*", SearchOption.AllDirectories).Where<string>(x => FileExtensionFilter(type).Trim('(', ')').Split('|').Contains("*" + Path.GetExtension(x).ToLower())).ToArray<string>();
  
@@ -379,7 +379,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.Software
  
            // docPath itself is listed as the single Place MRU entry, so the open dialog starts at
            // the exam folder.
-           WinRegistry.SetStringValue(placemrmPath, "Item 1", string.Format("[F00000000][T0{0}][O00000000]*{1}", timestamp, docPath), true);
+           WinRegistry.SetStringValue(placemruPath, "Item 1", string.Format("[F00000000][T0{0}][O00000000]*{1}", timestamp, docPath), true);
  
             if (files.Length > 0)
             {
