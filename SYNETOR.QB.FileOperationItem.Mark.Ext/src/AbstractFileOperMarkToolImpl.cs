@@ -240,9 +240,7 @@ namespace SYNETOR.QB.FileOperationItem.Mark.Ext.MarkInfImpl
             var method = instType.GetMethod("ParseXml");
             // A missing ParseXml method or an unexpected return type gives null here; the caller
             // turns that into IllegalMarkParamException.
-            var quest = method?.Invoke(instance, new object[] { xmlDoc, ignoreErrors }) as TALVEVEX.NCRE12Scoring.Ncre12Quest.Quest;
-
-            return quest;
+            return method?.Invoke(instance, new object[] { xmlDoc, ignoreErrors }) as TALVEVEX.NCRE12Scoring.Ncre12Quest.Quest;
         }
 
         public void CheckData(FileData materialFile, List<FileData> markFiles,
@@ -305,8 +303,8 @@ namespace SYNETOR.QB.FileOperationItem.Mark.Ext.MarkInfImpl
             }
             else
             {
-                var andOper = xe.Attribute(XmlScoringResource.LogicOper).Value.ToString();
-                if ("And".Equals(andOper, StringComparison.OrdinalIgnoreCase))
+                var logicOper = xe.Attribute(XmlScoringResource.LogicOper).Value;
+                if ("And".Equals(logicOper, StringComparison.OrdinalIgnoreCase))
                 {
                     fullSocre = Convert.ToDouble(xe.Attribute(XmlScoringResource.FullScore).Value);
                 }

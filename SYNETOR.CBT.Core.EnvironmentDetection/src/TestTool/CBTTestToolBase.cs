@@ -90,8 +90,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
             List<ScoringPointGroupResult> groupScore;
             // IgnoreErrors = 0 is passed, so errors in scoring points are not ignored. The group
             // scores that come back are discarded.
-            FileOperationMarkResult result = FileOperationMarkToolFactory.CreateMarkTool(markstandardPath, fileOperationType).Mark(replyPath, new FileOperationMarkOption() { IgnoreErrors = 0 }, progress, cts, out groupScore);
-            return result;
+            return FileOperationMarkToolFactory.CreateMarkTool(markstandardPath, fileOperationType).Mark(replyPath, new FileOperationMarkOption() { IgnoreErrors = 0 }, progress, cts, out groupScore);
         }
         #endregion
 

@@ -70,8 +70,7 @@ namespace SYNETOR.CBT.Core.EnvironmentDetection.TestTool
 
         public override void UpdateDocPath(CBTTestToolParameter parameter)
         {
-            string path = parameter.GetSingleDocPath();
-            appDocPath = path;
+            appDocPath = parameter.GetSingleDocPath();
         }
     }
 }
