@@ -52,7 +52,7 @@ namespace SYNETOR.Infrastructure.OS
             catch (IOException)
             {
                 // 键已删除，停止监视
-                timer.Dispose();
+                Stop();
                 return;
             }
 
